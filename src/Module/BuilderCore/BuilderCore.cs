@@ -289,23 +289,23 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore
 
                 switch (messageType)
                 {
-                    case OffSimMessageType.Off_Simulation_Message:
+                    case OffSimMessageType.NewRootMessage:
                         submittedMessage = messageToSubmit.SubmitWithContext(true);
 
                         break;
 
-                    case OffSimMessageType.Regular_Message:
+                    case OffSimMessageType.RegularMessage:
                         submittedMessage = messageToSubmit.Submit();
 
                         break;
 
-                    case OffSimMessageType.Remove_Context:
+                    case OffSimMessageType.MessageContextParent:
                         this.MessageForwarder.RemoveContext();
                         submittedMessage = null;
 
                         break;
 
-                    case OffSimMessageType.Simulation_Message:
+                    case OffSimMessageType.NewCurrentMessage:
                         submittedMessage = messageToSubmit.SubmitWithContext(false);
 
                         break;
@@ -322,7 +322,7 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore
 
                 #endregion
             }
-            else if (messageType == OffSimMessageType.Remove_Context)
+            else if (messageType == OffSimMessageType.MessageContextParent)
             {
                 // message == null and messageType == RemoveContext
                 // => remove context

@@ -137,7 +137,7 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore.IO
         /// <returns>The <see cref="CodeFileFormat"/> with which this file is associated with.</returns>
         private CodeFileFormat GetCodeFileFormatFromExtension()
         {
-            string extension = Path.GetExtension(this.Name);
+            string extension = System.IO.Path.GetExtension(this.Name);
 
             if (!string.IsNullOrWhiteSpace(extension))
             {

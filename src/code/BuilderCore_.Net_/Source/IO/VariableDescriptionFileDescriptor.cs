@@ -84,7 +84,7 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore.IO
 
         private VariableDescriptionType GetVarDescFileFormatFromExtension()
         {
-            string extension = Path.GetExtension(Name);
+            string extension = System.IO.Path.GetExtension(Name);
 
             if (!string.IsNullOrWhiteSpace(extension))
             {

@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using torneTec.Veos.Common.Libraries.BuilderCore.Messages;
+using torneTec.Veos.Common.Libraries.VeosTypes;
+using Xunit;
+
+// BuilderCore.Default and LogManager are process-wide.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace torneTec.Veos.Common.Libraries.BuilderCore.Tests
+{
+    /// <summary>
+    /// A module's message, as a caller derives it from <see cref="RawBuilderMessage"/>.
+    /// </summary>
+    internal sealed class TestMessage : RawBuilderMessage
+    {
+        public TestMessage(string text, Severity severity = Severity.Info)
+            : base(severity)
+        {
+            ModuleName = "Tests";
+            AddParameter(text);
+        }
+    }
+
+    /// <summary>
+    /// Plays the master process: records what reaches it and returns the message's text. Unsubscribes when disposed.
+    /// </summary>
+    internal sealed class Master : IDisposable
+    {
+        public readonly List<IOffSimRawMessage> Messages = new List<IOffSimRawMessage>();
+        public readonly List<OffSimMessageType> Types = new List<OffSimMessageType>();
+
+        public Master()
+        {
+            BuilderCore.Default.SubmitMessageEvent += this.OnSubmit;
+        }
+
+        public static string TextOf(IOffSimRawMessage message)
+        {
+            return message.Severity + ": " + string.Join(" ", message.Parameters.Select(parameter => parameter.ToString()));
+        }
+
+        public void Dispose()
+        {
+            BuilderCore.Default.SubmitMessageEvent -= this.OnSubmit;
+        }
+
+        private string OnSubmit(IOffSimRawMessage message, OffSimMessageType messageType)
+        {
+            this.Messages.Add(message);
+            this.Types.Add(messageType);
+            return message == null ? string.Empty : TextOf(message);
+        }
+    }
+}
