@@ -49,6 +49,23 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore.Tests
         }
 
         [Fact]
+        public void CodeFilesAreClassifiedByTheCollectionsTargetPlatform()
+        {
+            var files = new CodeFileCollection(new TargetPlatform(new TsmConfiguration { ObjFileExtension = ".o32", LibFileExtension = ".l32", CPlusPlusSourceFileBuildSupported = true }));
+            foreach (string path in new[] { "/src/a.c", "/src/b.h", "/src/c.cpp", "/inc/d.hpp", "/lib/e.a", "/lib/f.l32", "/obj/g.o32", "/obj/h.obj", "/asm/i.asm" })
+            {
+                files.Add(new CodeFileDescriptor(path));
+            }
+
+            Assert.Equal(new[] { "a.c", "c.cpp" }, files.CSourceFiles.Select(file => file.Name));
+            Assert.Equal(new[] { "b.h", "d.hpp" }, files.CHeaderFiles.Select(file => file.Name));
+            Assert.Equal(new[] { "e.a", "f.l32" }, files.LibraryFiles.Select(file => file.Name));
+            Assert.Equal(new[] { "g.o32", "h.obj" }, files.ObjectFiles.Select(file => file.Name));
+            Assert.Equal(new[] { "i.asm" }, files.AssemblerFiles.Select(file => file.Name));
+            Assert.Equal(new[] { "/src", "/inc" }, files.IncludeDirectories);
+        }
+
+        [Fact]
         public void ModuleConfigurationFilesAreFoundByDefinitionReferenceAndParameterDefinition()
         {
             var first = new ModuleConfigurationFileDescriptor("/config/first.arxml", new Dictionary<string, string> { { "/Can/CanGeneral", "defs/CanParams.xml" } });

@@ -83,7 +83,7 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore.IO
         /// </summary>
         public IEnumerable<string> IncludeDirectories
         {
-            get { return this.Select(this.GetIncludeDirectories).Where(s => !string.IsNullOrWhiteSpace(s)).Distinct(); }
+            get { return this.CHeaderFiles.Select(this.GetIncludeDirectories).Where(s => !string.IsNullOrWhiteSpace(s)).Distinct(); }
         }
 
         /// <summary>
@@ -102,12 +102,12 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore.IO
         /// <returns>An <see cref="IEnumerable{T}" /> of all files with the desired format.</returns>
         public IEnumerable<ICodeFileDescriptor> FilterByType(CodeFileFormat format)
         {
-            IEnumerable<ICodeFileDescriptor> codeFiles = this.Where(codeFile => codeFile != null && codeFile.FileFormat == format);
-
-            foreach (var codeFile in codeFiles.OfType<CodeFileDescriptor>())
+            foreach (var codeFile in this.OfType<CodeFileDescriptor>())
             {
                 codeFile.TargetPlatform = this.TargetPlatform;
             }
+
+            IEnumerable<ICodeFileDescriptor> codeFiles = this.Where(codeFile => codeFile != null && codeFile.FileFormat == format);
 
             return codeFiles;
         }
