@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using torneTec.Veos.Common.Libraries.BuilderTypes.CodeGeneration;
 using torneTec.Veos.Common.Libraries.BuilderTypes.Collections;
 using torneTec.Veos.Common.Libraries.BuilderTypes.Output;
+using torneTec.Veos.Common.Libraries.BuilderTypes.VariableDescription;
 using torneTec.Veos.Common.Libraries.VeosCore;
 using torneTec.Veos.Common.Libraries.VeosTypes;
 
@@ -184,7 +185,7 @@ namespace torneTec.Veos.Common.Libraries.BuilderTypes.IO
 
     public interface IVariableDescriptionFileDescriptor : IFileDescriptor
     {
-        VariableDescription.VariableDescriptionType VariableFilesType { get; }
+        VariableDescriptionType VariableFilesType { get; }
     }
 }
 

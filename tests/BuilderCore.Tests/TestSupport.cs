@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using torneTec.Veos.Common.Libraries.BuilderCore.Messages;
 using torneTec.Veos.Common.Libraries.VeosTypes;
 using Xunit;
@@ -36,11 +35,6 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore.Tests
             BuilderCore.Default.SubmitMessageEvent += this.OnSubmit;
         }
 
-        public static string TextOf(IOffSimRawMessage message)
-        {
-            return message.Severity + ": " + string.Join(" ", message.Parameters.Select(parameter => parameter.ToString()));
-        }
-
         public void Dispose()
         {
             BuilderCore.Default.SubmitMessageEvent -= this.OnSubmit;
@@ -50,7 +44,7 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore.Tests
         {
             this.Messages.Add(message);
             this.Types.Add(messageType);
-            return message == null ? string.Empty : TextOf(message);
+            return message == null ? string.Empty : message.Severity + ": " + string.Join(" ", message.Parameters);
         }
     }
 }
