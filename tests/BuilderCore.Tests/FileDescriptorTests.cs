@@ -6,7 +6,6 @@ using torneTec.Veos.Common.Libraries.BuilderCore.IO;
 using torneTec.Veos.Common.Libraries.BuilderTypes.CodeGeneration;
 using torneTec.Veos.Common.Libraries.BuilderTypes.IO;
 using torneTec.Veos.Common.Libraries.BuilderTypes.VariableDescription;
-using torneTec.Veos.Common.Libraries.VeosCore;
 using Xunit;
 
 namespace torneTec.Veos.Common.Libraries.BuilderCore.Tests
@@ -109,28 +108,6 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore.Tests
             {
                 Directory.Delete(folder, true);
             }
-        }
-
-        /// <summary>
-        /// A target platform as the caller hands it in.
-        /// </summary>
-        internal sealed class TargetPlatform : ITargetPlatform
-        {
-            public TargetPlatform(ITsmConfiguration configuration)
-            {
-                this.DesiredTargetPlatform = configuration;
-            }
-
-            public PlatformType PlatformSpecification { get; set; }
-            public ITsmConfiguration DesiredTargetPlatform { get; private set; }
-        }
-
-        internal sealed class TsmConfiguration : ITsmConfiguration
-        {
-            public string ObjFileExtension { get; set; }
-            public string LibFileExtension { get; set; }
-            public bool CPlusPlusSourceFileBuildSupported { get; set; }
-            public IDictionary<string, ITargetBaseType> TargetBaseTypes { get; set; }
         }
     }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using torneTec.Veos.Common.Libraries.BuilderCore.Messages;
+using torneTec.Veos.Common.Libraries.BuilderTypes.CodeGeneration;
+using torneTec.Veos.Common.Libraries.VeosCore;
 using torneTec.Veos.Common.Libraries.VeosTypes;
 using Xunit;
 
@@ -46,5 +48,27 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore.Tests
             this.Types.Add(messageType);
             return message == null ? string.Empty : message.Severity + ": " + string.Join(" ", message.Parameters);
         }
+    }
+
+    /// <summary>
+    /// A target platform as the caller hands it in.
+    /// </summary>
+    internal sealed class TargetPlatform : ITargetPlatform
+    {
+        public TargetPlatform(ITsmConfiguration configuration)
+        {
+            this.DesiredTargetPlatform = configuration;
+        }
+
+        public PlatformType PlatformSpecification { get; set; }
+        public ITsmConfiguration DesiredTargetPlatform { get; private set; }
+    }
+
+    internal sealed class TsmConfiguration : ITsmConfiguration
+    {
+        public string ObjFileExtension { get; set; }
+        public string LibFileExtension { get; set; }
+        public bool CPlusPlusSourceFileBuildSupported { get; set; }
+        public IDictionary<string, ITargetBaseType> TargetBaseTypes { get; set; }
     }
 }

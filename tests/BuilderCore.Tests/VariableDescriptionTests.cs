@@ -7,7 +7,6 @@ using torneTec.Veos.Common.Libraries.BuilderCore.VariableDescription;
 using torneTec.Veos.Common.Libraries.BuilderTypes.VariableDescription;
 using torneTec.Veos.Common.Libraries.VeosCore;
 using Xunit;
-using static torneTec.Veos.Common.Libraries.BuilderCore.Tests.FileDescriptorTests;
 
 namespace torneTec.Veos.Common.Libraries.BuilderCore.Tests
 {
