@@ -25,6 +25,7 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore.Tests
             settings.DisplayDetailLevel = VerbosityLevel.Detailed;
             settings.LogFileDetailLevel = VerbosityLevel.Trace;
             LogManager.RedirectOutput = true;
+            File.WriteAllLines(logFile, Enumerable.Repeat("line of an earlier, longer log", 10));
             try
             {
                 using (var master = new Master())
@@ -47,6 +48,7 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore.Tests
                     string[] lines = File.ReadAllLines(logFile);
                     Assert.Equal(new[] { "Warning: submitted", "trace line", "detailed line" }, lines.Take(3));
                     Assert.DoesNotContain("debug line", lines);
+                    Assert.DoesNotContain("line of an earlier, longer log", lines);
 
                     var finished = Assert.IsType<LoggingFinishedMessage>(master.Messages.Last());
                     Assert.Equal(DialogFormat.LoggingFinishedMessage, finished.DialogFormat);

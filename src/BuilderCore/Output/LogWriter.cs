@@ -55,7 +55,7 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore.Output
       : this()
     {
       this.redirectOutput = redirectToOutput;
-      this.outputStream = new StreamWriter(new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite));
+      this.outputStream = new StreamWriter(new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite));
       this.outputStream.AutoFlush = true;
     }
 
