@@ -239,7 +239,7 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore
         {
             if (this.HasMessageSubmissionEvent)
             {
-                return this._submitMessageEvent.Invoke((IOffSimRawMessage)message, submissionType);
+                return this._submitMessageEvent.Invoke(message, submissionType);
             }
 
             return string.Empty;

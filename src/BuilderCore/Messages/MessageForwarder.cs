@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using System.Collections.Generic;
 using System.Linq;
 using torneTec.Veos.Common.Libraries.BuilderTypes;

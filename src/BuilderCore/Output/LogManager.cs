@@ -46,12 +46,12 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore.Output
             if (value == true)
             {
               // attach
-              BuilderCore.Default.MessageForwarder.MessageSubmitted += new MessageSubmissionDelegate(MessageForwarderOnMessageSubmitted);
+              BuilderCore.Default.MessageForwarder.MessageSubmitted += MessageForwarderOnMessageSubmitted;
             }
             else
             {
               // detach
-              BuilderCore.Default.MessageForwarder.MessageSubmitted -= new MessageSubmissionDelegate(MessageForwarderOnMessageSubmitted);
+              BuilderCore.Default.MessageForwarder.MessageSubmitted -= MessageForwarderOnMessageSubmitted;
             }
             interceptSubmittedMessages = value;
           }
@@ -63,8 +63,6 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore.Output
     {
       get
       {
-        ILoggingSettings comparedSettings;
-
         lock (SyncronizationRoot)
         {
           if (buildLogInstance != null && CheckInstance(buildLogInstance) == false)
@@ -74,8 +72,7 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore.Output
 
           if (buildLogInstance == null)
           {
-            comparedSettings = new LoggingSettings(BuilderCore.Default.Preferences.BuildProcessLogging);
-            buildLogInstance = CreateNewLogWriter(comparedSettings, RedirectOutput);
+            buildLogInstance = CreateNewLogWriter(new LoggingSettings(BuilderCore.Default.Preferences.BuildProcessLogging), RedirectOutput);
           }
 
           return buildLogInstance;
@@ -91,7 +88,6 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore.Output
     {
       get
       {
-        ILoggingSettings comparedSettings;
         lock (SyncronizationRoot)
         {
           if (codeGenLogInstance != null && CheckInstance(codeGenLogInstance) == false)
@@ -101,8 +97,7 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore.Output
 
           if (codeGenLogInstance == null)
           {
-            comparedSettings = new LoggingSettings(BuilderCore.Default.Preferences.CodeGenerationLogging);
-            codeGenLogInstance = CreateNewLogWriter(comparedSettings, RedirectOutput);
+            codeGenLogInstance = CreateNewLogWriter(new LoggingSettings(BuilderCore.Default.Preferences.CodeGenerationLogging), RedirectOutput);
           }
 
           return codeGenLogInstance;
