@@ -237,9 +237,10 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore
         /// <returns>The result of the event if the message event is available, String.Empty otherwise.</returns>
         internal string SubmitMessage(IBuilderMessage message, OffSimMessageType submissionType)
         {
-            if (this.HasMessageSubmissionEvent)
+            SubmitMessageEventHandler submitMessageEvent = this._submitMessageEvent;
+            if (submitMessageEvent != null)
             {
-                return this._submitMessageEvent.Invoke(message, submissionType);
+                return submitMessageEvent.Invoke(message, submissionType);
             }
 
             return string.Empty;

@@ -84,6 +84,9 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore.Tests
                 new TestMessage("logged").Submit();
                 codeGenerationLog.WriteLine("written");
                 Assert.True(LogManager.HasCodeGenerationLog);
+                LogManager.ActivateInstance(null);
+                ILogWriter active;
+                Assert.False(LogManager.TryGetActiveInstance(out active));
 
                 LogManager.StopAllLoggers();
 

@@ -33,7 +33,8 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore.Tests
             {
                 using (var master = new Master())
                 {
-                    ISubmittedMessage root = new TestMessage("root").SubmitWithContext(true);
+                    var rootMessage = new TestMessage("root");
+                    ISubmittedMessage root = rootMessage.SubmitWithContext(true);
                     new TestMessage("context").SubmitWithContext();
                     new TestMessage("regular").Submit();
                     new TestMessage("parent").SubmitAndRemoveContext();
@@ -46,6 +47,7 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore.Tests
                     }, master.Types);
                     Assert.Null(master.Messages[4]);
                     Assert.Equal("Info: root", root.MessageText);
+                    Assert.Contains(rootMessage, new HashSet<object> { root });
                     Assert.Equal(new[] { "Info: root", "Info: context", "Info: regular", "Info: parent" }, submitted.Select(message => message.MessageText));
                     Assert.Equal(new[]
                     {

@@ -294,25 +294,28 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore.Messages
 
         private void FireMessageSubmissionEvent(ISubmittedMessage messageToSend)
         {
-            if (MessageSubmitted != null)
+            MessageSubmissionDelegate handler = MessageSubmitted;
+            if (handler != null)
             {
-                MessageSubmitted(this, messageToSend);
+                handler(this, messageToSend);
             }
         }
 
         private void FireMessageContextChangedEvent(MessageContextKind context)
         {
-            if (MessageContextChanged != null)
+            MessageContextChangedDelegate handler = MessageContextChanged;
+            if (handler != null)
             {
-                MessageContextChanged(this, context);
+                handler(this, context);
             }
         }
 
         private void FireMessageContextLeft()
         {
-            if (ContextRemoved != null)
+            MessageContextRemovedDelegate handler = ContextRemoved;
+            if (handler != null)
             {
-                ContextRemoved(this);
+                handler(this);
             }
         }
 

@@ -199,7 +199,7 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore.Messages
 
     public override int GetHashCode()
     {
-      return base.GetHashCode() | this.adaptedMessage.GetHashCode();
+      return this.adaptedMessage.GetHashCode();
     }
 
     #endregion

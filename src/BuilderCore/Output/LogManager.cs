@@ -152,7 +152,7 @@ namespace torneTec.Veos.Common.Libraries.BuilderCore.Output
     {
       lock (SyncronizationRoot)
       {
-        if (LogWriters.Contains(logWriter))
+        if (logWriter == null || LogWriters.Contains(logWriter))
           activeInstance = logWriter;
       }
     }
